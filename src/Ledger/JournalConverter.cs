@@ -125,9 +125,9 @@ namespace Ledger
                         entry.LineNumber = System.Int32.Parse(cols[1]);
 
                         string dateText = cols[2].Replace("\"", "");
-                        // An eight-character date is yyyyMMdd; for example, 20120401 becomes
-                        // "2012/04/01".
-                        if (dateText.Length == 8)
+                        // An eight-character date with no slash is yyyyMMdd; for example, 20120401
+                        // becomes "2012/04/01".
+                        if (dateText.Length == 8 && dateText.IndexOf("/") < 0)
                         {
                             //2012/01/01
                             entry.Date = System.DateTime.Parse(dateText.Substring(0, 4) + "/" + dateText.Substring(4, 2) + "/" + dateText.Substring(6, 2));
@@ -151,7 +151,7 @@ namespace Ledger
                         }
                         else
                         {
-                            // Any other length is parsed with the current culture.
+                            // Any other date, such as 2012/4/1, is parsed with the current culture.
                             entry.Date = System.DateTime.Parse(dateText);
                         }
 

@@ -317,6 +317,7 @@ namespace Ledger
             fv.InstallDate = instdt.StartDateText;
             fv.RegistrationDate = instdt.ExpiryDateText;
             fv.ShowDialog();
+            fv.Dispose();
         }
 
         private void dateTimePicker1_ValueChanged(object sender, EventArgs e)

@@ -94,7 +94,7 @@ namespace Ledger.Tests
             rows.Add(Row(3, 1, "13/3/31"));
             for (int group = 4; group <= 25; group++)
             {
-                rows.Add(Row(group, 1, "20120501"));
+                rows.Add(Row(group, 1, group == 4 ? "2012/5/1" : "20120501"));
             }
 
             Assert.Equal("実行結果", ConvertAsTrial(rows));
@@ -109,6 +109,7 @@ namespace Ledger.Tests
                 Assert.StartsWith("\"" + patterns[i] + "\",", lines[i + 1]);
             }
             Assert.StartsWith("\"2111\",3,\"本決\",\"2013/03/31\",", lines[5]);
+            Assert.StartsWith("\"2111\",4,\"\",\"2012/05/01\",", lines[6]);
             Assert.StartsWith("\"2111\",17,\"\",\"2012/05/01\",", lines[19]);
         }
 
