@@ -170,9 +170,9 @@ namespace Ledger
                         entry.DebitSubAccount = Unquote(cols[6]);
                         entry.DebitDepartment = ExtendedColumnsEnabled ? Unquote(cols[8]) : "";
                         entry.DebitFlag = ToInt(cols[9]);
-                        entry.TaxCategory = ToInt(cols[10]);
-                        entry.TaxFlag = ToInt(cols[11]);
-                        entry.TaxRate = ToInt(cols[12]);
+                        entry.DebitTaxCategory = ToInt(cols[10]);
+                        entry.DebitTaxFlag = ToInt(cols[11]);
+                        entry.DebitTaxRate = ToInt(cols[12]);
                         //  　金額
                         entry.DebitAmount = ToInt(cols[13]);
                         //  　消費税額
@@ -278,7 +278,7 @@ namespace Ledger
                 if (MergeTaxColumns == false)
                 {
                     // A category outside 0–6 leaves the label empty.
-                    switch (entries[idx].TaxCategory)
+                    switch (entries[idx].DebitTaxCategory)
                     {
                         case 0: debitTaxLabel = "対象外"; break;
                         case 1: debitTaxLabel = "課税売上簡易一種"; break;
@@ -291,15 +291,15 @@ namespace Ledger
                     // The rate is appended only for 1, 3, 5, 8 or 10; for example, category 2 with
                     // rate 8 gives "課税売上簡易二種8%". Any other rate leaves the label without a
                     // percentage.
-                    if (entries[idx].TaxCategory != 0)
+                    if (entries[idx].DebitTaxCategory != 0)
                     {
-                        switch (entries[idx].TaxRate)
+                        switch (entries[idx].DebitTaxRate)
                         {
-                            case 1: debitTaxLabel = debitTaxLabel + entries[idx].TaxRate.ToString() + "%"; break;
-                            case 3: debitTaxLabel = debitTaxLabel + entries[idx].TaxRate.ToString() + "%"; break;
-                            case 5: debitTaxLabel = debitTaxLabel + entries[idx].TaxRate.ToString() + "%"; break;
-                            case 8: debitTaxLabel = debitTaxLabel + entries[idx].TaxRate.ToString() + "%"; break;
-                            case 10: debitTaxLabel = debitTaxLabel + entries[idx].TaxRate.ToString() + "%"; break;
+                            case 1: debitTaxLabel = debitTaxLabel + entries[idx].DebitTaxRate.ToString() + "%"; break;
+                            case 3: debitTaxLabel = debitTaxLabel + entries[idx].DebitTaxRate.ToString() + "%"; break;
+                            case 5: debitTaxLabel = debitTaxLabel + entries[idx].DebitTaxRate.ToString() + "%"; break;
+                            case 8: debitTaxLabel = debitTaxLabel + entries[idx].DebitTaxRate.ToString() + "%"; break;
+                            case 10: debitTaxLabel = debitTaxLabel + entries[idx].DebitTaxRate.ToString() + "%"; break;
                         }
                     }
                 }
@@ -414,7 +414,7 @@ namespace Ledger
             public int EntryGroup, LineNumber, IsYearEnd, Pattern;
             public System.DateTime Date = new System.DateTime();
             public string DebitAccount = "", DebitSubAccount = "", DebitDepartment = "";
-            public int DebitFlag, TaxCategory, TaxFlag, TaxRate, DebitAmount, DebitTaxAmount;
+            public int DebitFlag, DebitTaxCategory, DebitTaxFlag, DebitTaxRate, DebitAmount, DebitTaxAmount;
             public int CreditAmount, CreditTaxAmount, CreditFlag, CreditTaxCategory, CreditTaxFlag, CreditTaxRate;
             public string DebitTaxLabel = "", CreditAccount = "", CreditSubAccount = "", CreditDepartment = "", CreditTaxLabel = "", Summary = "";
         }
